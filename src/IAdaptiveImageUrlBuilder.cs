@@ -1,0 +1,8 @@
+using AdaptiveImages.Rendering;
+
+namespace AdaptiveImages.Delivery;
+
+public interface IAdaptiveImageUrlBuilder
+{
+    string GetImageUrl(ImageRenderSettings renderSettings);
+}
