@@ -2,7 +2,7 @@
  * Works out how large an image to request from the origin and which crop values to send, keeping
  * the output within the configured area and dimension limits. Create builds an instance at the
  * original size, which runs AdjustCropSettings once. It then shrinks Width and Height to the
- * MaxArea budget, reruns AdjustCropSettings on that size, and finally applies MaxDimension. Trim
+ * MaxArea budget and to MaxDimension, and reruns AdjustCropSettings on that size. Trim
  * values serve explicit-coordinate crops and CropWidth/CropHeight serve proportional crops, and
  * the URL builder reads one set or the other.
  */
@@ -111,25 +111,22 @@ internal class CloudflareOriginalImageSettings
         imageSettings.Height = Math.Min(actualHeight, renderSettings.Image.Height);
         imageSettings.Width = Math.Min(actualWidth, renderSettings.Image.Width);
 
-        if (actualWidth != renderSettings.Image.Width || actualHeight != renderSettings.Image.Height)
-        {
-            AdjustCropSettings(imageSettings, renderSettings);
-        }
-
-        // Applied after the crop adjustment, so trims and crop sizes are not recomputed for this
-        // size; with the default limit a 20000×10000 image ends at 12000×6000, replacing the
-        // 14142×7071 area result.
-        if (renderSettings.Image.Width > settings.MaxDimension)
+        // With the default limits a 20000×10000 image ends at 12000×6000, within the 14142×7071
+        // area result.
+        if (imageSettings.Width > settings.MaxDimension)
         {
             imageSettings.Width = settings.MaxDimension;
             imageSettings.Height = (int)Math.Round(settings.MaxDimension / proportions, MidpointRounding.AwayFromZero);
         }
-        // Checked after the width, so a height over the limit wins and sets the width from the
-        // proportions.
-        if (renderSettings.Image.Height > settings.MaxDimension)
+        if (imageSettings.Height > settings.MaxDimension)
         {
             imageSettings.Height = settings.MaxDimension;
             imageSettings.Width = (int)Math.Round(settings.MaxDimension * proportions, MidpointRounding.AwayFromZero);
+        }
+
+        if (imageSettings.Scaled)
+        {
+            AdjustCropSettings(imageSettings, renderSettings);
         }
 
         return imageSettings;
