@@ -97,23 +97,23 @@ internal class CloudflareUrlBuilder : IAdaptiveImageUrlBuilder
             parameters.Add($"w={Math.Min(renderSettings.Dimensions.Width, _settings.MaxDimension)}");
         }
 
-        var sharpenedRenderSettings = new ImageRenderSettings(renderSettings.Image);
+        var originRenderSettings = new ImageRenderSettings(renderSettings.Image);
 
-        if (renderSettings.Resized || ((renderSettings.Cropped && !renderSettings.Cropping.ExplicitCoordinates) || sharpenedRenderSettings.Resized))
+        if (renderSettings.Resized || ((renderSettings.Cropped && !renderSettings.Cropping.ExplicitCoordinates) || originRenderSettings.Resized))
         {
             parameters.Add($"sharpen={(renderSettings.Thumbnail ? 2 : 1)}");
         }
 
         // The crop travels in the options, so the origin image is requested whole.
-        sharpenedRenderSettings.ResetCropping();
+        originRenderSettings.ResetCropping();
 
         if (cloudflareImageSettings.Scaled)
         {
-            sharpenedRenderSettings.ResizeToWidth(cloudflareImageSettings.Width);
-            sharpenedRenderSettings.ResizeToHeight(cloudflareImageSettings.Height);
+            originRenderSettings.ResizeToWidth(cloudflareImageSettings.Width);
+            originRenderSettings.ResizeToHeight(cloudflareImageSettings.Height);
         }
 
-        string innerUrl = _defaultUrlBuilder.GetImageUrl(sharpenedRenderSettings);
+        string innerUrl = _defaultUrlBuilder.GetImageUrl(originRenderSettings);
 
         if (!string.IsNullOrWhiteSpace(_settings.ImagesHostname))
         {
