@@ -91,14 +91,14 @@ internal class CloudflareOriginalImageSettings
     }
 
     /// <summary>
-    /// Turns a megapixel budget into the largest size with the given proportions, and the second
-    /// value is a height; 100 at proportions 2 gives height √50,000,000 ≈ 7071 and width 14142.
+    /// Turns a megapixel budget into the largest size with the given proportions; 100 at
+    /// proportions 2 gives height √50,000,000 ≈ 7071 and width 14142.
     /// </summary>
     private static (int width, int height) GetValidDimensions(double maxArea, double proportions)
     {
-        int actualArea = (int)Math.Round(Math.Sqrt((maxArea * (1_000_000)) / proportions));
-        var actualWidth = (int)Math.Round(actualArea * proportions);
-        return (actualWidth, actualArea);
+        int actualHeight = (int)Math.Round(Math.Sqrt((maxArea * (1_000_000)) / proportions));
+        var actualWidth = (int)Math.Round(actualHeight * proportions);
+        return (actualWidth, actualHeight);
     }
 
     public static CloudflareOriginalImageSettings Create(ImageRenderSettings renderSettings, CloudflareSettings settings)
